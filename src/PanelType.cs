@@ -1,0 +1,11 @@
+public enum PanelType
+{
+    DEV,
+    Inventory,
+    Help,
+    Quests,
+    Dialog,
+    Menu,
+    LoveBar,
+    LucyAvatar
+}
