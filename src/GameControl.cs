@@ -158,6 +158,14 @@ public class GameControl : MonoBehaviour
         // unsubscribed in OnQuestComplete.
         System.Action onCameraRotate = () => currentQuest.CompleteQuest();
         System.Action onCameraZoom = () => currentQuest.CompleteQuest();
+        System.Action onSignInteract = () =>
+                        {
+                            DialogControl.ShowDialog("Bem-vindo ao tutorial! Esta é uma placa informativa. Parabéns por interagir com seu primeiro objeto! " +
+                                                    "Nesta placa pode-se ler: Vila dos Gatos em frente!", "Fechar");
+                            currentQuest.CompleteQuest();
+                        };
+        System.Action<Classes.Item> onItemPick = (Classes.Item item) => currentQuest.CompleteQuest();
+        var placeInteractable = GameObject.Find("Placa Tut").GetComponent<InteractableControl>();
 
         // Looked up before deactivating, because GameObject.Find does not return inactive objects;
         // the reference is kept so tut-06 can turn it back on.
@@ -221,21 +229,15 @@ public class GameControl : MonoBehaviour
             OnQuestStart = async () => { 
                 Debug.Log("Quest " + currentQuest.Id + " Started");
 
-                // The sign handler is added each time this quest starts and is never removed, so
-                // later interactions with the sign still call CompleteQuest on whatever quest is
-                // current.
-                var placeInteractable = GameObject.Find("Placa Tut").GetComponent<InteractableControl>();
-                placeInteractable.OnInteract += () =>
-                        {
-                            DialogControl.ShowDialog("Bem-vindo ao tutorial! Esta é uma placa informativa. Parabéns por interagir com seu primeiro objeto! " +
-                                                    "Nesta placa pode-se ler: Vila dos Gatos em frente!", "Fechar");
-                            currentQuest.CompleteQuest();
-                        };
+                // The sign handler is removed on completion, so later interactions with the sign
+                // do not complete other quests.
+                placeInteractable.OnInteract += onSignInteract;
 
                 await PlayNarrations();
             },
             OnQuestComplete = () => {
                 Debug.Log("Quest " + currentQuest.Id + " Completed");
+                placeInteractable.OnInteract -= onSignInteract;
                 currentQuest = questLog.Find(q => q.Id == "tut-04");
                 currentQuest?.StartQuest();
             },
@@ -303,13 +305,13 @@ public class GameControl : MonoBehaviour
                 Debug.Log("Quest " + currentQuest.Id + " Started"); 
 
                 pickTut.SetActive(true);
-                // This handler is not removed on completion, so later item pickups also complete
-                // the current quest.
-                playerControl.OnItemPick += (Classes.Item item) => currentQuest.CompleteQuest();                
+                // Removed on completion, so later item pickups do not complete other quests.
+                playerControl.OnItemPick += onItemPick;
                 await PlayNarrations();
             },
             OnQuestComplete = () => {
                 Debug.Log("Quest " + currentQuest.Id + " Completed");
+                playerControl.OnItemPick -= onItemPick;
 
                 currentQuest = questLog.Find(q => q.Id == "tut-07");
                 currentQuest?.StartQuest();

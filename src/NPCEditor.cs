@@ -8,9 +8,7 @@ public class NPCEditor : MonoBehaviour
     void Awake()
     {
         modelInstance = null;
-        // The returned NPC is discarded, so the npc field stays null and Update always returns
-        // early.
-        GetComponent<NpcControl>().GetNPC();
+        npc = GetComponent<NpcControl>().GetNPC();
     }
 
     // Update is called once per frame
@@ -21,9 +19,8 @@ public class NPCEditor : MonoBehaviour
 
         if (modelInstance != null)
         {
-            // Instantiated copies are named with a "(Clone)" suffix, so this compares against the
-            // prefab name.
-            if (npc.Model?.name == modelInstance?.name)
+            // Instantiated copies are named with a "(Clone)" suffix, so the prefab name gets it too.
+            if (npc.Model?.name + "(Clone)" == modelInstance?.name)
                 return;
         }
 

@@ -33,11 +33,10 @@ public class NpcControl : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        // The panel shows for any collider entering, before the Player tag check below.
-        panelInteract.SetActive(true);
-
         if (!other.CompareTag("Player"))
             return;
+
+        panelInteract.SetActive(true);
 
         // Assumes anything tagged Player carries a PlayerControl; otherwise this throws.
         other.GetComponent<PlayerControl>().SetNPC(this);
@@ -45,10 +44,10 @@ public class NpcControl : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        panelInteract.SetActive(false);
-
         if (!other.CompareTag("Player"))
             return;
+
+        panelInteract.SetActive(false);
 
         other.GetComponent<PlayerControl>().ClearNPC();
     }

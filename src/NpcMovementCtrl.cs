@@ -5,6 +5,9 @@ public class NpcMovementCtrl : MonoBehaviour
 {
     public WaypointCtrl[] waypoints = new WaypointCtrl[] { };
 
+    [SerializeField]
+    private float speed = 2f;
+
     private void Update()
     {
         if (waypoints.Length == 0) 
@@ -26,9 +29,15 @@ public class NpcMovementCtrl : MonoBehaviour
         if (!waypoint) 
             return;
 
-        // The Vector2 cast drops z, leaving x and y.
-        var waypointPosition = (Vector2)waypoint.gameObject.transform.position;
+        var waypointPosition = waypoint.gameObject.transform.position;
 
+        transform.position = Vector3.MoveTowards(transform.position, waypointPosition, speed * Time.deltaTime);
+
+        if (transform.position == waypointPosition)
+        {
+            waypoint.wasUsed = true;
+            waypoint.isActive = false;
+        }
     }
 
 
