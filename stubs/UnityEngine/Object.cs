@@ -253,7 +253,7 @@ namespace UnityEngine
         public void StopAllCoroutines() => Engine.coroutines.ForEach(c => c.done |= c.owner == this);
     }
 
-    public sealed class Transform : Component
+    public sealed class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
@@ -296,6 +296,7 @@ namespace UnityEngine
         }
 
         public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
+        public IEnumerator GetEnumerator() => children.GetEnumerator();
 
         public void Rotate(Vector3 axis, float angle) => localRotation *= Quaternion.AngleAxis(angle, axis);
     }
