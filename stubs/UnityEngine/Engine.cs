@@ -31,7 +31,6 @@ namespace UnityEngine
             frame++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            if (Input.GetMouseButtonDown(0)) UIElements.UIDocument.Click(Input.mousePosition);
             foreach (var b in Live().Where(b => !b.started))
             {
                 b.started = true;
@@ -42,6 +41,7 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray())
                 if (!c.Advance()) coroutines.Remove(c);
             Send("LateUpdate");
+            if (Input.GetMouseButtonDown(0)) UIElements.UIDocument.Click(Input.mousePosition);
             foreach (var d in destroys.Where(d => d.at <= Time.time).ToArray())
             {
                 destroys.Remove(d);

@@ -167,7 +167,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         internal override bool Dead => destroyed || gameObject.destroyed;
         internal bool awoken, started;
@@ -314,7 +313,7 @@ namespace UnityEngine
         /// <summary>Runs the routine to its next yield if it is due; false once it has ended.</summary>
         internal bool Advance()
         {
-            if (done || !owner.isActiveAndEnabled) return false;
+            if (done || owner == null || !owner.gameObject.activeInHierarchy) return false;
             if (frame == Engine.frame && frame > 0 || Time.time < resumeAt || routine.Current is Coroutine { done: false })
                 return true;
             frame = Engine.frame;

@@ -56,6 +56,7 @@ public class JobTests : SceneTest
     [Fact]
     public void SamplerBlendsNearestOrBilinearAndNormalises()
     {
+        // Painted before the sampler caches the map on its first frames.
         TutorialScene.Build();
         var data = Find<Terrain>("Map").terrainData;
         data.SetAlphamaps(2, 3, new float[,,] { { { 0.2f, 0.6f, 0f } } });
