@@ -26,7 +26,7 @@ namespace UnityEngine.AI
         {
             hit = default;
             hit.distance = float.PositiveInfinity;
-            foreach (var terrain in Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Terrain>()).Where(t => t != null))
+            foreach (var terrain in Engine.Active<Terrain>())
             {
                 var (origin, size) = (terrain.transform.position, terrain.terrainData.size);
                 var nearest = new Vector3(Mathf.Clamp(sourcePosition.x, origin.x, origin.x + size.x), origin.y,
@@ -61,7 +61,7 @@ namespace UnityEngine.AI
 
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
-            bool walkable = NavMesh.SamplePosition(targetPosition, out var hit, 0.01f, NavMesh.AllAreas);
+            bool walkable = NavMesh.SamplePosition(targetPosition, out _, 0.01f, NavMesh.AllAreas);
             path.status = walkable ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
             return walkable;
         }

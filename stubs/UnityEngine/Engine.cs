@@ -22,8 +22,10 @@ namespace UnityEngine
             if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
         }
 
-        static Behaviour[] Live() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components)
-            .OfType<Behaviour>().Where(b => b.awoken && b.enabled).ToArray();
+        /// <summary>The components of type T on the objects active in the scene.</summary>
+        internal static IEnumerable<T> Active<T>() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<T>();
+
+        static Behaviour[] Live() => Active<Behaviour>().Where(b => b.awoken && b.enabled).ToArray();
 
         public static void Step(float deltaTime)
         {

@@ -9,8 +9,7 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
 
-        public static Camera main => Engine.objects.Where(o => o.activeInHierarchy && o.CompareTag("MainCamera"))
-            .Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+        public static Camera main => Engine.Active<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
         float TanHalf => (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
         float Aspect => (float)Screen.width / Screen.height;
@@ -32,8 +31,7 @@ namespace UnityEngine
     public class Terrain : Behaviour
     {
         public TerrainData terrainData;
-        public static Terrain activeTerrain => Engine.objects.Where(o => o.activeInHierarchy)
-            .Select(o => o.GetComponent<Terrain>()).FirstOrDefault(t => t != null);
+        public static Terrain activeTerrain => Engine.Active<Terrain>().FirstOrDefault();
     }
 
     public class TerrainLayer : Object { }

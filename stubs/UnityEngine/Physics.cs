@@ -100,8 +100,7 @@ namespace UnityEngine
     {
         static HashSet<(Collider, Collider)> overlaps = new HashSet<(Collider, Collider)>();
 
-        static IEnumerable<Collider> Colliders() =>
-            Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Collider>().Where(c => c.enabled);
+        static IEnumerable<Collider> Colliders() => Engine.Active<Collider>().Where(c => c.enabled);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
             Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
@@ -151,7 +150,7 @@ namespace UnityEngine
         /// <summary>A physics step: agents walk, then trigger pairs get Enter, Stay and Exit.</summary>
         internal static void Simulate(float deltaTime)
         {
-            foreach (var agent in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<AI.NavMeshAgent>().ToArray())
+            foreach (var agent in Engine.Active<AI.NavMeshAgent>().ToArray())
                 agent.Move(deltaTime);
 
             var colliders = Colliders().ToArray();

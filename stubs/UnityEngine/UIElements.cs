@@ -174,7 +174,7 @@ namespace UnityEngine.UIElements
         internal static void Click(Vector2 mousePosition)
         {
             var point = new Vector2(mousePosition.x, Screen.height - mousePosition.y);
-            foreach (var document in Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<UIDocument>()).Where(d => d != null))
+            foreach (var document in Engine.Active<UIDocument>())
                 (document.rootVisualElement?.panel.Pick(point) as Button)?.Click();
         }
     }
