@@ -141,9 +141,15 @@ namespace UnityEngine.UIElements
             if ((string)e.Attribute("picking-mode") == "Ignore") element.pickingMode = PickingMode.Ignore;
             foreach (var cls in ((string)e.Attribute("class") ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries))
                 element.AddToClassList(cls);
-            foreach (Match m in Regex.Matches((string)e.Attribute("style") ?? "", @"(left|top|width|height)\s*:\s*([\d.]+)px"))
+            foreach (Match m in Regex.Matches((string)e.Attribute("style") ?? "", @"(left|top|width|height)\s*:\s*([\d.]+)(px|%)"))
             {
                 float value = float.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture);
+                if (m.Groups[3].Value == "%")
+                {
+                    // An inline percent width is kept as the element's style, as Unity's inline style does.
+                    if (m.Groups[1].Value == "width") element.style.width = Length.Percent(value);
+                    continue;
+                }
                 switch (m.Groups[1].Value)
                 {
                     case "left": element.left = value; break;

@@ -76,6 +76,7 @@ public class JobTests : SceneTest
     {
         var glow = Player.GetComponent<PlayerGlowControl>();
         var light = Player.GetComponentInChildren<Light>();
+        Assert.Equal(100f, GameUI.Q<VisualElement>("bar-value").style.width.value.value);
         Host.Press("Space");
         Assert.Equal(90f, Player.GetLovebarValue());
         Assert.Equal(90f, GameUI.Q<VisualElement>("bar-value").style.width.value.value);
