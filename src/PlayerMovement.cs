@@ -55,6 +55,7 @@ public class PlayerMovement : MonoBehaviour
     private int idleAnimHash;
     private int runAnimHash;
     private int talkAnimHash;
+    private int currentAnimHash;
 
     private UIDocument GameUI;
 
@@ -127,17 +128,18 @@ public class PlayerMovement : MonoBehaviour
 
         if (!HasArrived())
         {
-            // At zero desired velocity LookRotation gets a zero vector and yields identity.
-            Quaternion targetRot = Quaternion.LookRotation(vel.normalized, Vector3.up);
+            // At zero desired velocity (path pending) the player keeps her facing.
+            Quaternion targetRot = vel.magnitude > 0.01f ? Quaternion.LookRotation(vel.normalized, Vector3.up) : transform.rotation;
             transform.rotation = Quaternion.Slerp(transform.rotation, targetRot, turnSpeed * Time.deltaTime);
 
             Step();
         }
 
-        if (HasArrived() && animator)
+        if (HasArrived() && animator && currentAnimHash != idleAnimHash)
         {
-            // Runs every frame while arrived; the crossfade is reissued each time.
+            // Issued once on arrival, since each crossfade restarts the transition.
             animator.CrossFadeInFixedTime(idleAnimHash, 0.25f);
+            currentAnimHash = idleAnimHash;
         }
     }
 
@@ -205,10 +207,11 @@ public class PlayerMovement : MonoBehaviour
                 agent.SetDestination(nmHit.position);
                 agent.speed = moveSpeed;
 
-                if (animator)
+                if (animator && currentAnimHash != runAnimHash)
                 {
-                    // Animation
+                    // Animation, not restarted by the repaths while the button is held
                     animator.CrossFadeInFixedTime(runAnimHash, 0.25f);
+                    currentAnimHash = runAnimHash;
                 }
 
             }

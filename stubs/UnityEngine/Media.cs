@@ -120,11 +120,17 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         int state;
+        float transitionEnd;
 
         public static int StringToHash(string name) => name.Aggregate(17, (hash, c) => hash * 31 + c);
 
-        public void Play(string stateName, int layer, float normalizedTime) => state = StringToHash(stateName);
-        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration) => state = stateHashName;
+        public void Play(string stateName, int layer, float normalizedTime) => (state, transitionEnd) = (StringToHash(stateName), 0f);
+
+        /// <summary>Each call starts the transition anew, as in Unity.</summary>
+        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration) =>
+            (state, transitionEnd) = (stateHashName, Time.time + fixedTransitionDuration);
+
+        public bool IsInTransition(int layerIndex) => Time.time < transitionEnd;
 
         /// <summary>Nothing is sampled here: the state is all there is.</summary>
         public void Update(float deltaTime) { }

@@ -24,6 +24,7 @@ public class JobTests : SceneTest
         WalkTo(47f, 48f);
         Assert.True(Playing("Idle", animator));
         Host.Wait(2f);
+        Assert.False(animator.IsInTransition(0));
         Assert.Null(GameObject.Find("Click Marker(Clone)"));
     }
 
@@ -39,7 +40,8 @@ public class JobTests : SceneTest
         Utils.HidePanel(PanelType.Dialog);
         Input.MoveMouse(Camera.main.WorldToScreenPoint(new Vector3(56f, 0f, 50f)));
         Input.HoldButton(0);
-        Host.Wait(0.2f);
+        Host.Wait(0.5f);
+        Assert.False(Player.GetComponentInChildren<Animator>().IsInTransition(0));
         Input.MoveMouse(Camera.main.WorldToScreenPoint(new Vector3(50f, 0f, 46f)));
         Assert.True(Host.WaitUntil(() => Player.transform.position == new Vector3(50f, 0f, 46f), 5f));
     }
