@@ -184,9 +184,10 @@ public class GameControl : MonoBehaviour
                             OnQuestStart = async () => {
                                 Debug.Log("Quest " + currentQuest.Id + " Started");
                                 // The quest is completed only after the whole narration, so the
-                                // next quest's narration does not cut this one off.
-                                await PlayNarrations(); 
-                                currentQuest.CompleteQuest();
+                                // next quest's narration does not cut this one off; a cancelled
+                                // narration leaves it in progress.
+                                if (await PlayNarrations())
+                                    currentQuest.CompleteQuest();
                             },
                             OnQuestComplete = () => { 
                                 Debug.Log("Quest " + currentQuest.Id + " Completed");
@@ -329,8 +330,8 @@ public class GameControl : MonoBehaviour
 
             OnQuestStart = async () => { 
                 Debug.Log("Quest " + currentQuest.Id + " Started");
-                await PlayNarrations(); 
-                currentQuest.CompleteQuest();
+                if (await PlayNarrations())
+                    currentQuest.CompleteQuest();
             },
             OnQuestComplete = () => {
                 Debug.Log("Quest " + currentQuest.Id + " Completed");
@@ -422,8 +423,8 @@ public class GameControl : MonoBehaviour
 
             OnQuestStart = async () => { 
                 Debug.Log("Quest " + currentQuest.Id + " Started");
-                await PlayNarrations(); 
-                currentQuest.CompleteQuest();
+                if (await PlayNarrations())
+                    currentQuest.CompleteQuest();
             },
             OnQuestComplete = () => {
                 Debug.Log("Quest " + currentQuest.Id + " Completed");
