@@ -91,7 +91,8 @@ public class FireLightControl : MonoBehaviour
 
         // The rest position is captured only once. Any localPosition set elsewhere is overwritten
         // on each frame that wiggle runs.
-        _baseLocalPos = targetLight.transform.localPosition;
+        if (targetLight)
+            _baseLocalPos = targetLight.transform.localPosition;
 
         // Each instance gets its own random base, so several fires don't pulse in sync. The fixed
         // offsets give each channel a separate noise row.

@@ -75,9 +75,8 @@ public class InteractableControl : MonoBehaviour
             PlayerControl player = other.GetComponent<PlayerControl>();
             if (player != null)
             {
-                // Clears unconditionally, so leaving this trigger also drops a different
-                // interactable registered after it.
-                player.ClearInteractable();
+                // Only clears this one, so a different interactable registered after it stays.
+                player.ClearInteractable(this);
             }
         }
     }

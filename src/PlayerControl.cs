@@ -122,9 +122,10 @@ public class PlayerControl : MonoBehaviour
         currentInteractable = interactable;
     }
 
-    public void ClearInteractable()
+    public void ClearInteractable(InteractableControl interactable)
     {
-        currentInteractable = null;
+        if (currentInteractable == interactable)
+            currentInteractable = null;
     }
 
     public void SetNPC(NpcControl npc)
