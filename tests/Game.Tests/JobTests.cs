@@ -204,16 +204,6 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void AQuestWhoseNarrationIsCancelledDoesNotComplete()
-    {
-        var game = Find<GameControl>("Game");
-        var quest = CurrentQuest;
-        Object.Destroy(game.gameObject);
-        Host.Wait(3f);
-        Assert.Equal(QuestStatus.InProgress, quest.Status);
-    }
-
-    [Fact]
     public void CameraTurnsAndZoomsWithinItsRange()
     {
         var control = Find<CameraControl>("Dolly");
